@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer.ajax_checkTransferByPlanCode" %>
