@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Npgsql;
 
@@ -21,6 +23,20 @@ namespace TrlBudgetTransfer.Tests
             if (userSysNo != null)
                 (await client.GetAsync("/stubs/SignIn.aspx?UserSysNo=" + userSysNo + "&UserName=tester&UnitNo=U0001")).EnsureSuccessStatusCode();
             return client;
+        }
+
+        /// <summary>Posts the page's form back as a browser would: its hidden fields, the given fields and the clicked button.</summary>
+        public static async Task<string> PostBack(HttpClient client, string url, string page, Dictionary<string, string> fields)
+        {
+            var form = new Dictionary<string, string>();
+            foreach (Match input in Regex.Matches(page, "<input[^>]*type=\"hidden\"[^>]*>"))
+            {
+                string name = Regex.Match(input.Value, "name=\"([^\"]*)\"").Groups[1].Value;
+                if (name.StartsWith("__")) form[name] = WebUtility.HtmlDecode(Regex.Match(input.Value, "value=\"([^\"]*)\"").Groups[1].Value);
+            }
+            foreach (var field in fields) form[field.Key] = field.Value;
+            var response = await client.PostAsync(url, new FormUrlEncodedContent(form));
+            return await response.Content.ReadAsStringAsync();
         }
 
         public static object Scalar(string sql, params object[] args)
