@@ -14,6 +14,15 @@ fcgi_port=9070
 web_port=8080
 export DOTNET_CLI_TELEMETRY_OPTOUT=1 DOTNET_NOLOGO=1
 
+# PostgreSQL runs as the postgres user when started as root; where that user cannot reach this
+# checkout, its data goes to a folder that it can.
+data_dir() {
+    pgdata="$run/pgdata"
+    if [ "$(id -u)" = 0 ] && id postgres >/dev/null 2>&1 && ! runuser -u postgres -- test -x "$root"; then
+        pgdata=/var/tmp/trlbudget-pgdata
+    fi
+}
+
 as_postgres() {
     if [ "$(id -u)" = 0 ]; then runuser -u postgres -- "$@"; else "$@"; fi
 }
@@ -39,8 +48,9 @@ stop() {
     done
     local pgbin
     pgbin=$(ls -d /usr/lib/postgresql/*/bin 2>/dev/null | sort -V | tail -n 1)
-    if [ -f "$run/pgdata/postmaster.pid" ]; then
-        as_postgres "$pgbin/pg_ctl" -D "$run/pgdata" -m fast stop >/dev/null || true
+    data_dir
+    if [ -f "$pgdata/postmaster.pid" ]; then
+        as_postgres "$pgbin/pg_ctl" -D "$pgdata" -m fast stop >/dev/null || true
     fi
 }
 
@@ -48,12 +58,13 @@ start_database() {
     local pgbin defyear
     pgbin=$(ls -d /usr/lib/postgresql/*/bin | sort -V | tail -n 1)
     mkdir -p "$run"
-    if [ ! -f "$run/pgdata/PG_VERSION" ]; then
-        mkdir -p "$run/pgdata"
-        [ "$(id -u)" = 0 ] && chown postgres: "$run/pgdata"
-        as_postgres "$pgbin/initdb" -D "$run/pgdata" -U postgres --auth=trust -E UTF8 --locale=C.UTF-8 >/dev/null
+    data_dir
+    if [ ! -f "$pgdata/PG_VERSION" ]; then
+        mkdir -p "$pgdata"
+        [ "$(id -u)" = 0 ] && chown postgres: "$pgdata"
+        as_postgres "$pgbin/initdb" -D "$pgdata" -U postgres --auth=trust -E UTF8 --locale=C.UTF-8 >/dev/null
     fi
-    as_postgres "$pgbin/pg_ctl" -D "$run/pgdata" -l "$run/pgdata/server.log" -w \
+    as_postgres "$pgbin/pg_ctl" -D "$pgdata" -l "$pgdata/server.log" -w \
         -o "-p $pg_port -c listen_addresses=127.0.0.1 -k /tmp -c max_prepared_transactions=10" start >/dev/null
     defyear=$(grep -o 'key="DefYear" value="[0-9]*"' Web.config | grep -o '[0-9]*"$' | tr -d '"')
     psql=(psql -h 127.0.0.1 -p $pg_port -U postgres -q -v ON_ERROR_STOP=1)
@@ -75,7 +86,6 @@ http {
     server {
         listen 127.0.0.1:$web_port;
         root $root;
-        index Default.aspx;
         location ~ ^/(bin|obj|db|tests|\.run|\.git)/ { return 404; }
         location / {
             fastcgi_pass 127.0.0.1:$fcgi_port;
