@@ -85,6 +85,7 @@ http {
     fastcgi_temp_path $run/nginx-fastcgi;
     server {
         listen 127.0.0.1:$web_port;
+        charset utf-8;
         root $root;
         location ~ ^/(bin|obj|db|tests|\.run|\.git)/ { return 404; }
         location / {

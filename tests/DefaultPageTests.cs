@@ -69,7 +69,9 @@ AND (@p1 = '' OR EXISTS (SELECT 1 FROM bgtTrlBudget b WHERE b.bgtYear = s.bgsYea
         public async Task WithoutTheMenuNoList(int? user)
         {
             using var client = await Site.Client(user);
-            string page = await client.GetStringAsync(Url);
+            var response = await client.GetAsync(Url);
+            Assert.Equal("utf-8", response.Content.Headers.ContentType.CharSet);
+            string page = await response.Content.ReadAsStringAsync();
             Assert.Contains("您沒有權限進入此單元。", page);
             Assert.Empty(Listed(page));
         }
