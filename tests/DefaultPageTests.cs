@@ -63,6 +63,18 @@ AND (@p1 = '' OR EXISTS (SELECT 1 FROM bgtTrlBudget b WHERE b.bgtYear = s.bgsYea
             Assert.Equal(all.Take(5), Listed(cleared));
         }
 
+        [Fact]
+        public async Task SelectLinksReplaceTheRowAndPageIndexOfTheUrl()
+        {
+            using var client = await Site.Client(1);
+            string url = Url + "&pageIndex=12&selectedIndex=12";
+            string found = await Site.PostBack(client, url, await client.GetStringAsync(url), new Dictionary<string, string>
+            {
+                ["ddlbgtTrlPlanCode"] = "", ["ddlbgtTrlAppCode"] = "", ["btnSearch"] = "查詢"
+            });
+            Assert.Contains("href=\"" + Url + "&amp;pageIndex=0&amp;selectedIndex=1\"", found);
+        }
+
         [Theory]
         [InlineData(2)]
         [InlineData(null)]

@@ -105,6 +105,14 @@ namespace TrlBudgetTransfer.Tests
             Assert.EndsWith(" 250 T01 2", Row("bgtTrlBudget", no, "1", "bgtTrlPlanCode || ' ' || bgtTrlAppCode"));
             Assert.EndsWith(" -250 P1 D02", Row("bgtBudget", no, "-1", "bgtPlanCode || ' ' || bgtDepCode"));
             Assert.EndsWith(" 250 P1 D01", Row("bgtBudget", no, "1", "bgtPlanCode || ' ' || bgtDepCode"));
+
+            // A transfer budgeted in another year lists that year's plans, and is saved with them.
+            Site.Scalar("INSERT INTO codTrlPlanCode VALUES (@p0, 'T01', '舊年度計畫甲', 'P2', '1', 'D03'), (@p0, 'T91', '舊年度計畫乙', 'P2', '1', 'D01');"
+                + "INSERT INTO actPlanApproval VALUES (@p0, 1, '舊年度會議甲', 'T01'), (@p0, 3, '舊年度會議乙', 'T91')", (short)(Site.DefYear - 1));
+            Site.Scalar("UPDATE bgtTrlBudget SET bgtOutlayYear = @p0 WHERE bgtYear = @p1 AND bgsNo = @p2", (short)(Site.DefYear - 1), (short)Site.DefYear, (short)no);
+            Assert.Contains("資料更新成功", await Submit(client, Url("Modify", no), Transfer("T01", "1", "T91", "3", "200")));
+            Assert.EndsWith(" -200 P2 D03", Row("bgtBudget", no, "-1", "bgtPlanCode || ' ' || bgtDepCode"));
+            Assert.EndsWith(" 200 P2 D01", Row("bgtBudget", no, "1", "bgtPlanCode || ' ' || bgtDepCode"));
         }
 
         [Fact]

@@ -209,7 +209,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                 if (hlkSelect != null)
                 {
                     //判斷 Current Url 是否有包含 selectedIndex= 參數值
-                    Regex rSelectedIndex = new Regex("selectedIndex=.+?");
+                    Regex rSelectedIndex = new Regex("selectedIndex=[^&]*");
 
                     if (rSelectedIndex.IsMatch(_url))
                     {
@@ -229,13 +229,13 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                     //當目前 PageIndex == 0 判斷 NavigateUrl 中是否存在 PageIndex 參數 , 如果有則將他清除該設定
                     if (this.PageBar.PageIndex == 0)
                     {
-                        Regex rPageIndex = new Regex("pageIndex=.+?");
+                        Regex rPageIndex = new Regex("pageIndex=[^&]*");
                         if (rPageIndex.IsMatch(re))
                             re = rPageIndex.Replace(re, "pageIndex=0");
                     }
 
 
-                    hlkSelect.NavigateUrl = this.Server.HtmlEncode(re);
+                    hlkSelect.NavigateUrl = re;
                 }
 
                 // Marks the row that matches the selected index from the query string.

@@ -587,7 +587,9 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 // come from the travel plan definition for the default year. If
                                 // that plan does not exist, the property reads throw and the scope
                                 // rolls back.
-                                var codTrlPlanCode = new ShareTable.DAO.codTrlPlanCodeDAO().getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["OutbgtTrlPlanCode"].ToString());
+                                DBModel.codTrlPlanCode codTrlPlanCode;
+                                using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
+                                    codTrlPlanCode = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["OutbgtTrlPlanCode"].ToString());
                                 DBModel.bgtBudget bgtBudget = new DBModel.bgtBudget();
                                 bgtBudget.bgtYear = DefYear; //年度
                                 bgtBudget.bgsNo = ShareFunc.DBConvert.ToShort(tmpKeys["bgsNo"], 0); //核定號
@@ -599,10 +601,13 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 bgtBudget.bgtPlanCode = codTrlPlanCode.plnPlanCode.ToString(); //計畫 
                                 bgtBudget.bgtOutlayCode = codTrlPlanCode.plnTrlKind.ToString(); //編列單位
                                 bgtBudget.bgtDepCode = codTrlPlanCode.bgtDepCode.ToString(); //科目
-                                var codDepBiz = new ShareTable.DAO.codDepBizDAO().getData2(ShareFunc.DBConvert.ToShort(DefYear, 0), bgtBudget.bgtDepCode);
                                 // The business code is set only when the department has a mapping
                                 // for the year. Otherwise it is left unset.
-                                if (codDepBiz != null) bgtBudget.bgtBizCode = codDepBiz.dpzBizCode;
+                                using (var codDepBizDAO = new ShareTable.DAO.codDepBizDAO())
+                                {
+                                    var codDepBiz = codDepBizDAO.getData2(ShareFunc.DBConvert.ToShort(DefYear, 0), bgtBudget.bgtDepCode);
+                                    if (codDepBiz != null) bgtBudget.bgtBizCode = codDepBiz.dpzBizCode;
+                                }
                                 bgtBudget.bgtAccKind = "1"; //會計科目
                                 bgtBudget.bgtKind = "4"; //類別 
                                 bgtBudget.bgtBgtSourceCode = "10";
@@ -614,7 +619,9 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 bgtBudget.PassDTime = dt1;
                                 bgtBudget.PassUser = UserName;
 
-                                var codTrlPlanCode2 = new ShareTable.DAO.codTrlPlanCodeDAO().getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["InbgtTrlPlanCode"].ToString());
+                                DBModel.codTrlPlanCode codTrlPlanCode2;
+                                using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
+                                    codTrlPlanCode2 = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["InbgtTrlPlanCode"].ToString());
                                 DBModel.bgtBudget bgtBudget2 = new DBModel.bgtBudget();
                                 bgtBudget2.bgtYear = DefYear; //年度
                                 bgtBudget2.bgsNo = ShareFunc.DBConvert.ToShort(tmpKeys["bgsNo"], 0); //核定號
@@ -626,8 +633,11 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 bgtBudget2.bgtPlanCode = codTrlPlanCode2.plnPlanCode.ToString(); //計畫 
                                 bgtBudget2.bgtOutlayCode = codTrlPlanCode2.plnTrlKind.ToString(); //編列單位
                                 bgtBudget2.bgtDepCode = codTrlPlanCode2.bgtDepCode.ToString(); //科目
-                                var codDepBiz2 = new ShareTable.DAO.codDepBizDAO().getData2(ShareFunc.DBConvert.ToShort(DefYear, 0), bgtBudget2.bgtDepCode);
-                                if (codDepBiz2 != null) bgtBudget2.bgtBizCode = codDepBiz2.dpzBizCode;
+                                using (var codDepBizDAO = new ShareTable.DAO.codDepBizDAO())
+                                {
+                                    var codDepBiz2 = codDepBizDAO.getData2(ShareFunc.DBConvert.ToShort(DefYear, 0), bgtBudget2.bgtDepCode);
+                                    if (codDepBiz2 != null) bgtBudget2.bgtBizCode = codDepBiz2.dpzBizCode;
+                                }
                                 bgtBudget2.bgtAccKind = "1"; //會計科目
                                 bgtBudget2.bgtKind = "4"; //類別 
                                 bgtBudget2.bgtBgtSourceCode = "10";
@@ -758,9 +768,12 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 {
                                     // The general budget rows are looked up with the year and
                                     // number of the matched travel rows, because both tables share
-                                    // the same numbering for one transfer.
+                                    // the same numbering for one transfer. The plans are looked up in
+                                    // the year that the plan lists show.
                                     DBModel.bgtBudget bgtBudget = myDB.getData(ShareFunc.DBConvert.ToInt(bgtTrlBudget.bgtYear, 0), bgtTrlBudget.bgtNo);                                    
-                                    var codTrlPlanCode = new ShareTable.DAO.codTrlPlanCodeDAO().getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["OutbgtTrlPlanCode"].ToString());
+                                    DBModel.codTrlPlanCode codTrlPlanCode;
+                                    using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
+                                        codTrlPlanCode = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear, 0), tmpKeys["OutbgtTrlPlanCode"].ToString());
 
                                     bgtBudget.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0) * -1;
                                     bgtBudget.bgtPlanCode = codTrlPlanCode.plnPlanCode.ToString();
@@ -782,7 +795,9 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
 
 
 
-                                    var codTrlPlanCode2 = new ShareTable.DAO.codTrlPlanCodeDAO().getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["InbgtTrlPlanCode"].ToString());
+                                    DBModel.codTrlPlanCode codTrlPlanCode2;
+                                    using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
+                                        codTrlPlanCode2 = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear, 0), tmpKeys["InbgtTrlPlanCode"].ToString());
 
                                     DBModel.bgtBudget bgtBudget2 = myDB.getData(ShareFunc.DBConvert.ToInt(bgtTrlBudget2.bgtYear, 0), bgtTrlBudget2.bgtNo);                         
                                     bgtBudget2.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0);

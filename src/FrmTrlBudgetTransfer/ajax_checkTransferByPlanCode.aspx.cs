@@ -40,8 +40,8 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                 string[] _val2 = InValue2.Split(':');
 
                 // Response.End stops the request here, so later checks run only when both keys
-                // have the same number of parts.
-                if (_val1.Length != _val2.Length)
+                // have the same number of parts, three or more.
+                if (_val1.Length != _val2.Length || _val1.Length < 3)
                 {
                     resultClass.success = false;
                     resultClass.msg = "比對錯誤，請確認該筆會議所屬計畫資料是否完善";
