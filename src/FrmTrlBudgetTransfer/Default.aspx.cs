@@ -244,7 +244,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
 
                 // Tooltip shows year and number joined by an underscore, for example 2024_15.
                 string s = drView.AbgsYear + "_" + drView.AbgsNo;
-                dr.SetControlToolTip(s.ToString());
+                dr.SetControlToolTip(s);
             }
         }
 

@@ -269,7 +269,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                 {
                     // The code is shown in brackets in front of the name, for example "【A01】 name"
                     // with value "A01".
-                    li.Text = "【" + valueValue + "】 " + textValue +  "";
+                    li.Text = "【" + valueValue + "】 " + textValue;
                     li.Value = valueValue;
                     // The title joins the version, plan code and kind with colons, for example
                     // "105:P1:2". An empty property leaves an empty part between the colons.
@@ -310,7 +310,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                 //* 有值的才需要做 *//
                 if (valueValue.Length > 0)
                 {
-                    li.Text = "【" + valueValue + "】 " + textValue + "";
+                    li.Text = "【" + valueValue + "】 " + textValue;
                     li.Value = valueValue;
                 }
                 _sender.Items.Add(li);
@@ -458,22 +458,22 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
             {
                 MyLibrary.JavaScriptExt.Alert("流入會議尚未選擇");
             }
-            else if (tmpKeys["bgsDate"].ToString().Equals(""))
+            else if (tmpKeys["bgsDate"].Equals(""))
             {
                 MyLibrary.JavaScriptExt.Alert("尚未填核定日期");
             }
-            else if (ToolsFun.StrFun.atof(tmpKeys["In_bgtMoney"].ToString()) <= 0)
+            else if (ToolsFun.StrFun.atof(tmpKeys["In_bgtMoney"]) <= 0)
             {
                 MyLibrary.JavaScriptExt.Alert("流用金額不可空值或小於零");
             }
-            else if (!(tmpKeys["OutbgtTrlPlanCode"].ToString().Length>0))
+            else if (!(tmpKeys["OutbgtTrlPlanCode"].Length>0))
             {
 
                 MyLibrary.JavaScriptExt.Alert("流出計畫不可空值");
 
 
             }
-            else if (!(tmpKeys["InbgtTrlPlanCode"].ToString().Length>0))
+            else if (!(tmpKeys["InbgtTrlPlanCode"].Length>0))
             {
 
                 MyLibrary.JavaScriptExt.Alert("流入計畫不可空值");
@@ -518,7 +518,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                             {
                                 DBModel.bgtTrlBudgetSet bgtBudgetSet = new DBModel.bgtTrlBudgetSet();
                                 bgtBudgetSet.bgsDate = ShareFunc.DBConvert.ToDate(tmpKeys["bgsDate"]); //核定日期
-                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"].ToString(); //備註
+                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"]; //備註
                                 bgtBudgetSet.bgsYear = ShareFunc.DBConvert.ToShort(tmpKeys["bgsYear"], 0); //年度
                                 // The approval number comes from the read-only form box that
                                 // ReLoad filled, not from tmpbgsNo.
@@ -537,7 +537,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 // saved as -500. Modify and Delete find this row by its sign.
                                 bgtBudget.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0)*-1;
                                 bgtBudget.bgtOutlayYear = DefYear; //編列年度
-                                bgtBudget.bgtTrlPlanCode = tmpKeys["OutbgtTrlPlanCode"].ToString(); //計畫 
+                                bgtBudget.bgtTrlPlanCode = tmpKeys["OutbgtTrlPlanCode"]; //計畫 
                                 bgtBudget.bgtTrlAppCode = ShareFunc.DBConvert.ToInt(tmpKeys["OutbgtTrlAppCode"], 0); //會議
                                 // Both rows of one transfer share the approval number and kind
                                 // "4". Their amounts cancel, so the pair sums to zero.
@@ -555,7 +555,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 bgtBudget2.bgtNo = tmpbgtNo+1; //流水號
                                 bgtBudget2.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0);
                                 bgtBudget2.bgtOutlayYear = DefYear; //編列年度
-                                bgtBudget2.bgtTrlPlanCode = tmpKeys["InbgtTrlPlanCode"].ToString(); //計畫 
+                                bgtBudget2.bgtTrlPlanCode = tmpKeys["InbgtTrlPlanCode"]; //計畫 
                                 bgtBudget2.bgtTrlAppCode = ShareFunc.DBConvert.ToInt(tmpKeys["InbgtTrlAppCode"], 0); //會議
                                 bgtBudget2.bgtKind = "4"; //類別 
                                 bgtBudget2.CreateUser = UserName;
@@ -572,7 +572,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                             {
                                 DBModel.bgtBudgetSet bgtBudgetSet = new DBModel.bgtBudgetSet();
                                 bgtBudgetSet.bgsDate = ShareFunc.DBConvert.ToDate(tmpKeys["bgsDate"]); //核定日期
-                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"].ToString(); //備註
+                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"]; //備註
                                 bgtBudgetSet.bgsYear = ShareFunc.DBConvert.ToShort(tmpKeys["bgsYear"], 0); //年度
                                 bgtBudgetSet.bgsNo = ShareFunc.DBConvert.ToShort(tmpKeys["bgsNo"], 0); //核定號
                                 bgtBudgetSet.bgsBgtSourceCode = "10"; //來源代碼
@@ -589,7 +589,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 // rolls back.
                                 DBModel.codTrlPlanCode codTrlPlanCode;
                                 using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
-                                    codTrlPlanCode = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["OutbgtTrlPlanCode"].ToString());
+                                    codTrlPlanCode = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["OutbgtTrlPlanCode"]);
                                 DBModel.bgtBudget bgtBudget = new DBModel.bgtBudget();
                                 bgtBudget.bgtYear = DefYear; //年度
                                 bgtBudget.bgsNo = ShareFunc.DBConvert.ToShort(tmpKeys["bgsNo"], 0); //核定號
@@ -621,7 +621,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
 
                                 DBModel.codTrlPlanCode codTrlPlanCode2;
                                 using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
-                                    codTrlPlanCode2 = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["InbgtTrlPlanCode"].ToString());
+                                    codTrlPlanCode2 = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(DefYear, 0), tmpKeys["InbgtTrlPlanCode"]);
                                 DBModel.bgtBudget bgtBudget2 = new DBModel.bgtBudget();
                                 bgtBudget2.bgtYear = DefYear; //年度
                                 bgtBudget2.bgsNo = ShareFunc.DBConvert.ToShort(tmpKeys["bgsNo"], 0); //核定號
@@ -681,7 +681,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                             {
                                 DBModel.bgtTrlBudgetSet bgtBudgetSet = myDB.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.AbgsYear, 0), ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.AbgsNo, 0));
                                 bgtBudgetSet.bgsDate = ShareFunc.DBConvert.ToDate(tmpKeys["bgsDate"]); //核定日期
-                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"].ToString(); //備註
+                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"]; //備註
                                 myDB.Save();
                                 myDB.Dispose();
                             }
@@ -689,7 +689,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                             {
                                 DBModel.bgtBudgetSet bgtBudgetSet = myDB.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.AbgsYear, 0), ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.AbgsNo, 0));
                                 bgtBudgetSet.bgsDate = ShareFunc.DBConvert.ToDate(tmpKeys["bgsDate"]); //核定日期
-                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"].ToString(); //備註
+                                bgtBudgetSet.bgsMemo = tmpKeys["bgsMemo"]; //備註
                                 bgtBudgetSet.bgsBgtSourceCode = "10"; //來源代碼
                                 bgtBudgetSet.bgsKind = "4"; //核定類別
                                 myDB.Save();
@@ -701,7 +701,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                             DateTime dt = Convert.ToDateTime(DateTime.Now.ToString("yyyy/MM/dd"));
                             #region bgtTrlBudgetSet三表
                             #region 資料
-                            System.Data.DataTable dt2 = tmpTrlBudgetTransfer01DAT.getData_bgtTrlBudgetBySet((int)_bgtBudgetSet_M.AbgsYear, _bgtBudgetSet_M.AbgsNo);
+                            System.Data.DataTable dt2 = tmpTrlBudgetTransfer01DAT.getData_bgtTrlBudgetBySet(_bgtBudgetSet_M.AbgsYear, _bgtBudgetSet_M.AbgsNo);
                             var bgtTrlBudgetheader = ShareFunc.DBFunc.ToIList<DBModel.bgtTrlBudget>(dt2).ToList();
                             #endregion
                             // When the set has no travel rows, both row updates are skipped, but
@@ -732,7 +732,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                 {
                                     DBModel.bgtTrlBudget bgtTrlBudget_New = myDB.getData(bgtTrlBudget.bgtNo, ShareFunc.DBConvert.ToShort(bgtTrlBudget.bgtYear, 0));
                                     bgtTrlBudget_New.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0) * -1;
-                                    bgtTrlBudget_New.bgtTrlPlanCode = tmpKeys["OutbgtTrlPlanCode"].ToString();
+                                    bgtTrlBudget_New.bgtTrlPlanCode = tmpKeys["OutbgtTrlPlanCode"];
                                     // A zero or missing outflow meeting is stored as null. The
                                     // inflow meeting is always written, because the check at the
                                     // top requires it.
@@ -745,18 +745,18 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                     // The pass time and user are filled only when empty, so an
                                     // earlier approval stamp is kept.
                                     if (!(bgtTrlBudget_New.PassDTime.HasValue)) bgtTrlBudget_New.PassDTime = DateTime.Now;
-                                    if ((bgtTrlBudget_New.PassUser ?? "").ToString().Equals("")) bgtTrlBudget_New.PassUser = UserName;
+                                    if ((bgtTrlBudget_New.PassUser ?? "").Equals("")) bgtTrlBudget_New.PassUser = UserName;
 
 
                                     DBModel.bgtTrlBudget bgtTrlBudget2_New = myDB.getData(bgtTrlBudget2.bgtNo, ShareFunc.DBConvert.ToShort(bgtTrlBudget2.bgtYear, 0));
                                     bgtTrlBudget2_New.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0);
-                                    bgtTrlBudget2_New.bgtTrlPlanCode = tmpKeys["InbgtTrlPlanCode"].ToString();
+                                    bgtTrlBudget2_New.bgtTrlPlanCode = tmpKeys["InbgtTrlPlanCode"];
                                     bgtTrlBudget2_New.bgtTrlAppCode = ShareFunc.DBConvert.ToInt(tmpKeys["InbgtTrlAppCode"], 0);
                                     bgtTrlBudget2_New.ModifyUser = UserName;
                                     bgtTrlBudget2_New.ModifyDTime = dtModify;
                                     bgtTrlBudget2_New.PassFlag = "1";
                                     if (!(bgtTrlBudget2_New.PassDTime.HasValue)) bgtTrlBudget2_New.PassDTime = DateTime.Now;
-                                    if ((bgtTrlBudget2_New.PassUser ?? "").ToString().Equals("")) bgtTrlBudget2_New.PassUser = UserName;
+                                    if ((bgtTrlBudget2_New.PassUser ?? "").Equals("")) bgtTrlBudget2_New.PassUser = UserName;
                                      
 
                                     myDB.Save();
@@ -773,7 +773,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                     DBModel.bgtBudget bgtBudget = myDB.getData(ShareFunc.DBConvert.ToInt(bgtTrlBudget.bgtYear, 0), bgtTrlBudget.bgtNo);                                    
                                     DBModel.codTrlPlanCode codTrlPlanCode;
                                     using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
-                                        codTrlPlanCode = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear, 0), tmpKeys["OutbgtTrlPlanCode"].ToString());
+                                        codTrlPlanCode = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear, 0), tmpKeys["OutbgtTrlPlanCode"]);
 
                                     bgtBudget.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0) * -1;
                                     bgtBudget.bgtPlanCode = codTrlPlanCode.plnPlanCode.ToString();
@@ -791,13 +791,13 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                     }
                                     bgtBudget.PassFlag = "1";
                                     if (!(bgtBudget.PassDTime.HasValue)) bgtBudget.PassDTime = dtModify;
-                                    if ((bgtBudget.PassUser ?? "").ToString().Equals("")) bgtBudget.PassUser = UserName;
+                                    if ((bgtBudget.PassUser ?? "").Equals("")) bgtBudget.PassUser = UserName;
 
 
 
                                     DBModel.codTrlPlanCode codTrlPlanCode2;
                                     using (var codTrlPlanCodeDAO = new ShareTable.DAO.codTrlPlanCodeDAO())
-                                        codTrlPlanCode2 = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear, 0), tmpKeys["InbgtTrlPlanCode"].ToString());
+                                        codTrlPlanCode2 = codTrlPlanCodeDAO.getData(ShareFunc.DBConvert.ToShort(_bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear, 0), tmpKeys["InbgtTrlPlanCode"]);
 
                                     DBModel.bgtBudget bgtBudget2 = myDB.getData(ShareFunc.DBConvert.ToInt(bgtTrlBudget2.bgtYear, 0), bgtTrlBudget2.bgtNo);                         
                                     bgtBudget2.bgtMoney = ShareFunc.DBConvert.ToInt(tmpKeys["In_bgtMoney"], 0);
@@ -816,7 +816,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                                     }
                                     bgtBudget2.PassFlag = "1";
                                     if (!(bgtBudget2.PassDTime.HasValue)) bgtBudget2.PassDTime = dtModify;
-                                    if ((bgtBudget2.PassUser ?? "").ToString().Equals("")) bgtBudget2.PassUser = UserName;
+                                    if ((bgtBudget2.PassUser ?? "").Equals("")) bgtBudget2.PassUser = UserName;
 
                                     myDB.Save();
                                     myDB.Dispose();
@@ -845,7 +845,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                         int _bgsYear1 = _bgtBudgetSet_M.AbgsYear;
                         int _bgsNoSub1 = ShareFunc.DBConvert.ToInt(tmpKeys["OutbgtTrlAppCode"],0);
                         int _bgsYearSub1 = _bgtBudgetSet_M.AbgsYear;
-                        string _bgsPlanCodeSub1 = tmpKeys["OutbgtTrlPlanCode"].ToString();
+                        string _bgsPlanCodeSub1 = tmpKeys["OutbgtTrlPlanCode"];
                         //* 2015/11/19 計畫會議轉換程式呼叫檢查新增/修改統整 *//
                         chkStr += tmpTrlBudgetTransfer01DAT.Get_fn_GetTrlPlanAppOverCheckBudget(_bgsYearSub1, _bgsPlanCodeSub1, _bgsYear1, _bgsNoSub1);
 
@@ -939,7 +939,7 @@ setTimeout(function(){
                         myDB.Dispose();
                     }
 
-                    System.Data.DataTable dt2 = tmpTrlBudgetTransfer01DAT.getData_bgtTrlBudgetBySet((int)_bgtBudgetSet_M.AbgsYear, _bgtBudgetSet_M.AbgsNo);
+                    System.Data.DataTable dt2 = tmpTrlBudgetTransfer01DAT.getData_bgtTrlBudgetBySet(_bgtBudgetSet_M.AbgsYear, _bgtBudgetSet_M.AbgsNo);
                     var bgtTrlBudgetheader = ShareFunc.DBFunc.ToIList<DBModel.bgtTrlBudget>(dt2).ToList();
                     if (dt2.Rows.Count > 0)
                     {
@@ -966,7 +966,7 @@ setTimeout(function(){
 
                     #region bgtBudget
 
-                    System.Data.DataTable dt3 = tmpTrlBudgetTransfer01DAT.getData_bgtBudgetBySet((int)_bgtBudgetSet_M.AbgsYear, _bgtBudgetSet_M.AbgsNo);
+                    System.Data.DataTable dt3 = tmpTrlBudgetTransfer01DAT.getData_bgtBudgetBySet(_bgtBudgetSet_M.AbgsYear, _bgtBudgetSet_M.AbgsNo);
                     var bgtBudgetheader = ShareFunc.DBFunc.ToIList<DBModel.bgtBudget>(dt3).ToList();
                     if (dt3.Rows.Count > 0)
                     {

@@ -24,7 +24,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
             }
             if (Request["plnTrlPlanCode"] != null)
             {
-                PlanCode = Request["plnTrlPlanCode"].ToString();
+                PlanCode = Request["plnTrlPlanCode"];
             }
             // PlanCode may stay empty here; it is passed through to the query as is.
             if (AcmYear > 0)

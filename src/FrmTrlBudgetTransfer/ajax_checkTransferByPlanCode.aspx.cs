@@ -21,11 +21,11 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
             string jsonErr = "";
             if (Request["selectValue1"] != null)
             {
-                InValue1 = Request["selectValue1"].ToString();
+                InValue1 = Request["selectValue1"];
             }
             if (Request["selectValue2"] != null)
             {
-                InValue2 = Request["selectValue2"].ToString();
+                InValue2 = Request["selectValue2"];
             }
 
             // Writes nothing when either value is empty.
@@ -62,7 +62,7 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
 
                 // The year comes from the first item only; both plan codes are checked under that
                 // year.
-                if (!dataDAT.Check_TransferByPlanCode(ShareFunc.DBConvert.ToInt(_val1[0]), _val1[1].ToString(),_val2[1].ToString()))
+                if (!dataDAT.Check_TransferByPlanCode(ShareFunc.DBConvert.ToInt(_val1[0]), _val1[1], _val2[1]))
                 {
                     resultClass.success = false;
                     resultClass.msg = "不同工作計畫不可互相流用";
