@@ -190,7 +190,6 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
         /// </summary>
         protected void GridView1_RowDataBound(object sender, GridViewRowEventArgs e)
         {
-            GridView gv = (GridView)sender;
             GridViewRow dr = e.Row;
 
             DefaultModel_Search drView = dr.DataItem as DefaultModel_Search;

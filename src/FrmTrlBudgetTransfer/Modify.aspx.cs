@@ -116,10 +116,8 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
             {//ddl重做
                 using (ShareTable.DAO.codTrlPlanCodeDAO myDB = new ShareTable.DAO.codTrlPlanCodeDAO())
                 {
-                    var tmpYear = 0;
-                    // When the outflow outlay year is empty, zero or not a number, the default
-                    // year is used. For example, an empty value gives DefYear and "105" gives 105.
-                    tmpYear = ShareFunc.DBConvert.ToInt(_bgtBudgetSet_M.Out_bgtOutlayYear, 0) == 0 ? DefYear : ShareFunc.DBConvert.ToInt(_bgtBudgetSet_M.Out_bgtOutlayYear, 0);
+                    // When the outflow outlay year is unset (0), the default year is used.
+                    var tmpYear = _bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : _bgtBudgetSet_M.Out_bgtOutlayYear;
                     var DataSource = myDB.getList().Where(x => x.codCodeVer == tmpYear); //依年度篩選
                     SetDropDownValue("ddlOutbgtTrlPlanCode", "plnTrlPlanName", "plnTrlPlanCode", DataSource);
                     SetDropDownValue("ddlInbgtTrlPlanCode", "plnTrlPlanName", "plnTrlPlanCode", DataSource);
@@ -406,18 +404,16 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
 
             using (ShareTable.DAO.codTrlPlanCodeDAO myDB = new ShareTable.DAO.codTrlPlanCodeDAO())
             {
-                var tmpYear = 0;
                 // The list year comes from the record's outflow outlay year, falling back to
-                // DefYear when it is empty or zero.
-                tmpYear = ShareFunc.DBConvert.ToInt(bgtBudgetSet_M.Out_bgtOutlayYear, 0) == 0 ? DefYear : ShareFunc.DBConvert.ToInt(bgtBudgetSet_M.Out_bgtOutlayYear, 0);
+                // DefYear when it is unset (0).
+                var tmpYear = bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : bgtBudgetSet_M.Out_bgtOutlayYear;
                 var DataSource = myDB.getList().Where(x => x.codCodeVer == tmpYear); //依年度篩選
                 SetDropDownValue("ddlOutbgtTrlPlanCode", "plnTrlPlanName", "plnTrlPlanCode", DataSource);
                 SetDropDownValue("ddlInbgtTrlPlanCode", "plnTrlPlanName", "plnTrlPlanCode", DataSource);
             }
             using (ShareTable.DAO.actPlanApprovalDAO myDB = new ShareTable.DAO.actPlanApprovalDAO())
             {
-                var tmpYear = 0;
-                tmpYear = ShareFunc.DBConvert.ToInt(bgtBudgetSet_M.Out_bgtOutlayYear, 0) == 0 ? DefYear : ShareFunc.DBConvert.ToInt(bgtBudgetSet_M.Out_bgtOutlayYear, 0);
+                var tmpYear = bgtBudgetSet_M.Out_bgtOutlayYear == 0 ? DefYear : bgtBudgetSet_M.Out_bgtOutlayYear;
                 // Meetings are filtered by the same year as the plans above.
                 var DataSource = myDB.getList().Where(x => x.acmYear == tmpYear); //依年度篩選
                 SetDropDownValue2("ddlOutbgtTrlAppCode", "plnTrlAppName", "plnTrlAppCode", DataSource);
@@ -868,11 +864,10 @@ namespace UI.TrlBudgetTransfer.Web.FrmTrlBudgetTransfer
                             // Only this call commits. In every other path the scope is disposed
                             // without it, and all saves roll back.
                             ts.Complete();
-                            string _jsString = "";
                             // The short delay lets the page finish loading before the alert. The
                             // parent is then reloaded with "&WIN=0" appended and the dialog window
                             // is closed.
-                            _jsString = @"
+                            string _jsString = @"
 setTimeout(function(){
     alert('資料更新成功！');
     parent.location.href = parent.location.href+'&WIN=0';
@@ -1012,8 +1007,7 @@ setTimeout(function(){
                     if (isOK)
                     {
                         ts.Complete();
-                        string _jsString = "";
-                        _jsString = @"
+                        string _jsString = @"
 setTimeout(function(){
     alert('資料更新成功！');
     parent.location.href = parent.location.href+'&WIN=0';
